@@ -1,0 +1,87 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Linq;
+using Microsoft.SqlServer.Management.Smo;
+using Microsoft.SqlServer.Management.Sdk.Sfc;
+namespace UDTScript
+{
+    class Program
+    {
+        static void Main(string[] args)
+        {
+            // The parameterless constructor targets the local default instance.
+            Server server =
+                new Server();
+            
+            Scripter scrp = new Scripter(server);
+            Database database = server.Databases["MyUDA"];
+            List<SqlSmoObject> cas = new List<SqlSmoObject>();
+            foreach (UserDefinedFunction udf in database.UserDefinedFunctions)
+            {
+                if( udf.ImplementationType == ImplementationType.SqlClr)
+                {
+                    // Each assembly is added only once, just before the first CLR function that
+                    // uses it.
+                    if(null == cas.Find(delegate(SqlSmoObject match) { 
+                        if (match is SqlAssembly) 
+                            return ((SqlAssembly)match).Name == udf.AssemblyName;
+                        else return false;}))
+                    {
+                        cas.Add(database.Assemblies[udf.AssemblyName]);
+                    }
+                    cas.Add(udf);
+                }
+            }
+            Console.WriteLine("===================");
+
+            DependencyTree tree = scrp.DiscoverDependencies(cas.ToArray(),false);
+            StringCollection scriptDependancies =  scrp.ScriptWithList(scrp.WalkDependencies(tree));
+            foreach (string sd in scriptDependancies )
+                ;
+
+            Console.WriteLine("===================");
+            scriptDependancies = scrp.ScriptWithList(cas.ToArray());
+            foreach (string sd in scriptDependancies)
+                Console.WriteLine(sd);
+
+            // it needs to order the assembly before etc
+            int direction = -1;
+            // The delegate reads direction when called, so changing direction changes the order.
+            // At -1 assemblies sort after functions, which suits drops; at 1 they sort first,
+            // which suits creates.
+            Comparison<SqlSmoObject> order = delegate(SqlSmoObject s1, SqlSmoObject s2)
+            {
+                // Objects of the same type compare equal. List.Sort is not stable, so the order
+                // among functions may change between sorts.
+                if (s1.GetType() == s2.GetType())
+                    return 0;
+                else if (s1 is SqlAssembly)
+                    return -1 * direction;
+                else return direction;
+            };
+            cas.Sort(order);
+
+            ProgressReportEventHandler sprogr = delegate(object sender, ProgressReportEventArgs rptargs) { 
+               
+            };
+            scrp.ScriptingProgress += sprogr;
+            scrp.Options.ScriptDrops = true;
+            // The drop scripts are taken here, while ScriptDrops is still true and assemblies sort
+            // last.
+            StringCollection scripts = scrp.Script(cas.ToArray());
+            scrp.Options.ScriptDrops = false;
+            // Assemblies must now sort first, because functions cannot be created before their
+            // assembly exists.
+            direction = 1;
+            cas.Sort(order);
+            foreach (string sd in scripts)
+                Console.WriteLine(sd);
+
+            scripts = scrp.Script(cas.ToArray());
+            foreach (string sd in scripts)
+                Console.WriteLine(sd);
+
+        }
+    }
+}
