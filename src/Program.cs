@@ -14,7 +14,7 @@ namespace UDTScript
             Server server =
                 new Server();
             
-            Scripter scrp = new Scripter(server);
+            Scripter scripter = new Scripter(server);
             Database database = server.Databases["MyUDA"];
             List<SqlSmoObject> cas = new List<SqlSmoObject>();
             foreach (UserDefinedFunction udf in database.UserDefinedFunctions)
@@ -35,13 +35,13 @@ namespace UDTScript
             }
             Console.WriteLine("===================");
 
-            DependencyTree tree = scrp.DiscoverDependencies(cas.ToArray(),false);
-            StringCollection scriptDependancies =  scrp.ScriptWithList(scrp.WalkDependencies(tree));
+            DependencyTree tree = scripter.DiscoverDependencies(cas.ToArray(),false);
+            StringCollection scriptDependancies =  scripter.ScriptWithList(scripter.WalkDependencies(tree));
             foreach (string sd in scriptDependancies )
                 ;
 
             Console.WriteLine("===================");
-            scriptDependancies = scrp.ScriptWithList(cas.ToArray());
+            scriptDependancies = scripter.ScriptWithList(cas.ToArray());
             foreach (string sd in scriptDependancies)
                 Console.WriteLine(sd);
 
@@ -65,12 +65,12 @@ namespace UDTScript
             ProgressReportEventHandler sprogr = delegate(object sender, ProgressReportEventArgs rptargs) { 
                
             };
-            scrp.ScriptingProgress += sprogr;
-            scrp.Options.ScriptDrops = true;
+            scripter.ScriptingProgress += sprogr;
+            scripter.Options.ScriptDrops = true;
             // The drop scripts are taken here, while ScriptDrops is still true and assemblies sort
             // last.
-            StringCollection scripts = scrp.Script(cas.ToArray());
-            scrp.Options.ScriptDrops = false;
+            StringCollection scripts = scripter.Script(cas.ToArray());
+            scripter.Options.ScriptDrops = false;
             // Assemblies must now sort first, because functions cannot be created before their
             // assembly exists.
             direction = 1;
@@ -78,7 +78,7 @@ namespace UDTScript
             foreach (string sd in scripts)
                 Console.WriteLine(sd);
 
-            scripts = scrp.Script(cas.ToArray());
+            scripts = scripter.Script(cas.ToArray());
             foreach (string sd in scripts)
                 Console.WriteLine(sd);
 
