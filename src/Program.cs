@@ -16,32 +16,32 @@ namespace UDTScript
             
             Scripter scripter = new Scripter(server);
             Database database = server.Databases["MyUDA"];
-            List<SqlSmoObject> cas = new List<SqlSmoObject>();
+            List<SqlSmoObject> clrObjects = new List<SqlSmoObject>();
             foreach (UserDefinedFunction udf in database.UserDefinedFunctions)
             {
                 if( udf.ImplementationType == ImplementationType.SqlClr)
                 {
                     // Each assembly is added only once, just before the first CLR function that
                     // uses it.
-                    if(null == cas.Find(delegate(SqlSmoObject match) { 
+                    if(null == clrObjects.Find(delegate(SqlSmoObject match) { 
                         if (match is SqlAssembly) 
                             return ((SqlAssembly)match).Name == udf.AssemblyName;
                         else return false;}))
                     {
-                        cas.Add(database.Assemblies[udf.AssemblyName]);
+                        clrObjects.Add(database.Assemblies[udf.AssemblyName]);
                     }
-                    cas.Add(udf);
+                    clrObjects.Add(udf);
                 }
             }
             Console.WriteLine("===================");
 
-            DependencyTree tree = scripter.DiscoverDependencies(cas.ToArray(),false);
+            DependencyTree tree = scripter.DiscoverDependencies(clrObjects.ToArray(),false);
             StringCollection scriptDependancies =  scripter.ScriptWithList(scripter.WalkDependencies(tree));
             foreach (string sd in scriptDependancies )
                 ;
 
             Console.WriteLine("===================");
-            scriptDependancies = scripter.ScriptWithList(cas.ToArray());
+            scriptDependancies = scripter.ScriptWithList(clrObjects.ToArray());
             foreach (string sd in scriptDependancies)
                 Console.WriteLine(sd);
 
@@ -60,7 +60,7 @@ namespace UDTScript
                     return -1 * direction;
                 else return direction;
             };
-            cas.Sort(order);
+            clrObjects.Sort(order);
 
             ProgressReportEventHandler sprogr = delegate(object sender, ProgressReportEventArgs rptargs) { 
                
@@ -69,16 +69,16 @@ namespace UDTScript
             scripter.Options.ScriptDrops = true;
             // The drop scripts are taken here, while ScriptDrops is still true and assemblies sort
             // last.
-            StringCollection scripts = scripter.Script(cas.ToArray());
+            StringCollection scripts = scripter.Script(clrObjects.ToArray());
             scripter.Options.ScriptDrops = false;
             // Assemblies must now sort first, because functions cannot be created before their
             // assembly exists.
             direction = 1;
-            cas.Sort(order);
+            clrObjects.Sort(order);
             foreach (string sd in scripts)
                 Console.WriteLine(sd);
 
-            scripts = scripter.Script(cas.ToArray());
+            scripts = scripter.Script(clrObjects.ToArray());
             foreach (string sd in scripts)
                 Console.WriteLine(sd);
 
