@@ -37,13 +37,13 @@ namespace UDTScript
 
             DependencyTree tree = scripter.DiscoverDependencies(clrObjects.ToArray(),false);
             StringCollection scriptDependancies =  scripter.ScriptWithList(scripter.WalkDependencies(tree));
-            foreach (string sd in scriptDependancies )
+            foreach (string script in scriptDependancies )
                 ;
 
             Console.WriteLine("===================");
             scriptDependancies = scripter.ScriptWithList(clrObjects.ToArray());
-            foreach (string sd in scriptDependancies)
-                Console.WriteLine(sd);
+            foreach (string script in scriptDependancies)
+                Console.WriteLine(script);
 
             // it needs to order the assembly before etc
             int direction = -1;
@@ -75,12 +75,12 @@ namespace UDTScript
             // assembly exists.
             direction = 1;
             clrObjects.Sort(order);
-            foreach (string sd in scripts)
-                Console.WriteLine(sd);
+            foreach (string script in scripts)
+                Console.WriteLine(script);
 
             scripts = scripter.Script(clrObjects.ToArray());
-            foreach (string sd in scripts)
-                Console.WriteLine(sd);
+            foreach (string script in scripts)
+                Console.WriteLine(script);
 
         }
     }
