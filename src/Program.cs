@@ -36,13 +36,13 @@ namespace UDTScript
             Console.WriteLine("===================");
 
             DependencyTree tree = scripter.DiscoverDependencies(clrObjects.ToArray(),false);
-            StringCollection scriptDependancies =  scripter.ScriptWithList(scripter.WalkDependencies(tree));
-            foreach (string script in scriptDependancies )
+            StringCollection scriptDependencies =  scripter.ScriptWithList(scripter.WalkDependencies(tree));
+            foreach (string script in scriptDependencies )
                 ;
 
             Console.WriteLine("===================");
-            scriptDependancies = scripter.ScriptWithList(clrObjects.ToArray());
-            foreach (string script in scriptDependancies)
+            scriptDependencies = scripter.ScriptWithList(clrObjects.ToArray());
+            foreach (string script in scriptDependencies)
                 Console.WriteLine(script);
 
             // it needs to order the assembly before etc
