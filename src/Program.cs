@@ -62,10 +62,9 @@ namespace UDTScript
             };
             clrObjects.Sort(order);
 
-            ProgressReportEventHandler sprogr = delegate(object sender, ProgressReportEventArgs rptargs) { 
+            scripter.ScriptingProgress += delegate(object sender, ProgressReportEventArgs e) {
                
             };
-            scripter.ScriptingProgress += sprogr;
             scripter.Options.ScriptDrops = true;
             // The drop scripts are taken here, while ScriptDrops is still true and assemblies sort
             // last.
